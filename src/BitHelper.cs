@@ -1,4 +1,4 @@
-using System.Text;
+using System;
 
 namespace JALREREN.CryptoHelper
 {
@@ -7,14 +7,6 @@ namespace JALREREN.CryptoHelper
         /// <summary>
         /// The bytes as lowercase hexadecimal, two digits a byte, with no separators.
         /// </summary>
-        public static string HashBytesToString(byte[] bytes)
-        {
-            var sb = new StringBuilder(bytes.Length * 2);
-            foreach (var b in bytes)
-            {
-                sb.Append(b.ToString("x2"));
-            }
-            return sb.ToString();
-        }
+        public static string HashBytesToString(byte[] bytes) => Convert.ToHexStringLower(bytes);
     }
 }
