@@ -40,7 +40,10 @@ namespace JALREREN.CryptoHelper
             using (MemoryStream mso = new MemoryStream())
             {
                 var rk7Lz = new Rk7LzCompressor(msi, mso);
-                rk7Lz.UnPack();
+                if (rk7Lz.UnPack() != 0)
+                {
+                    throw new InvalidDataException("Rk7Lz data is corrupt or truncated.");
+                }
                 return mso.ToArray();
             }
         }
@@ -430,7 +433,7 @@ namespace JALREREN.CryptoHelper
             InitCoder();
 
 
-            // Empty input still writes the literal 0 and then EndOfStream.
+            // Empty input writes nothing, which UnPack reads back as empty.
             var endofstream = !ReadByte(out character);
             StringCode = character;
             while (!endofstream)
@@ -486,12 +489,12 @@ namespace JALREREN.CryptoHelper
                 }
             }
             // Write the last byte.
-            if (err == 0)
+            if ((err == 0) && !endofstream)
             {
                 err = PutStringCode();
             }
 
-            if (err == 0)
+            if ((err == 0) && !endofstream)
             {
                 // EndOfStream stops UnPack; any bits left in Cache are flushed below as a final
                 // partial byte.

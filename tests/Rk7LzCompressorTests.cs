@@ -36,6 +36,8 @@ namespace JALREREN.CryptoHelper.Tests
             {
                 Assert.Equal(2, new Rk7LzCompressor(msi, mso).UnPack());
             }
+
+            Assert.Throws<InvalidDataException>(() => Rk7LzCompressor.UnpackBLob(packed[..(packed.Length / 2)]));
         }
 
         [Fact]
