@@ -204,7 +204,7 @@ namespace JALREREN.CryptoHelper
             Dict = new Dictionary<int, TDictRec>();
             for (int i = 0; i <= TableSize - 1; i++)
             {
-                Dict.Add(i, new TDictRec() { Code_value = 0 });
+                Dict.Add(i, new TDictRec() { Code_value = Unused });
             }
             var err = 0;
             // After a reset the first code is always a literal. It is written at once and becomes
@@ -329,7 +329,7 @@ namespace JALREREN.CryptoHelper
             // Empty the dictionary.
             for (int i = 0; i <= TableSize - 1; i++)
             {
-                Dict.Add(i, new TDictRec() { Code_value = 0 });
+                Dict.Add(i, new TDictRec() { Code_value = Unused });
             }
             Overflow = false;
         }
@@ -392,7 +392,7 @@ namespace JALREREN.CryptoHelper
                 // Hashes the prefix and byte into the table. Collisions step by 2048 and wrap at
                 // TableSize, and a slot with Code_value 0 is empty.
                 var index = (character << (Bits - 8)) ^ aPrefixCode;
-                while (Dict[index].Code_value != 0)
+                while (Dict[index].Code_value != Unused)
                 {
                     if ((Dict[index].Prefix_Code == aPrefixCode) && (Dict[index].Charact == character))
                     {
@@ -446,7 +446,7 @@ namespace JALREREN.CryptoHelper
                 var k = character;
                 var index = Find_Dict_Match(StringCode, k);
 
-                if (Dict[index].Code_value != 0)
+                if (Dict[index].Code_value != Unused)
                 {
                     StringCode = Dict[index].Code_value;
                 }
