@@ -240,12 +240,12 @@ namespace JALREREN.CryptoHelper
                 return 0;
             }
 
-            bool rented;
+            bool success;
             long work;
 
             if (Bit_Size <= Fill)
             {
-                rented = true;
+                success = true;
                 work = Cache;
                 Fill -= Bit_Size;
             }
@@ -256,7 +256,7 @@ namespace JALREREN.CryptoHelper
                 // (12-3+7)>>3 = 2 bytes.
                 var n_byte = (Bit_Size - Fill + (8 - 1)) >> 3;
                 var buf = new byte[n_byte];
-                rented = (FSour.Read(buf, 0, n_byte) == n_byte);
+                success = (FSour.Read(buf, 0, n_byte) == n_byte);
                 work = (Convert(buf, n_byte) << Fill) | Cache;
                 Fill = (byte)((n_byte << 3) + Fill - Bit_Size);
             }
@@ -264,7 +264,7 @@ namespace JALREREN.CryptoHelper
             Cache = (byte)(work >> Bit_Size);
             // Keeps the low Bit_Size bits, so 9 bits gives a mask of 0x1FF.
             work = work & ~(-1 << Bit_Size);
-            err = rented ? 0 : cErrFormat;
+            err = success ? 0 : cErrFormat;
             return (int)work;
         }
 
@@ -362,7 +362,7 @@ namespace JALREREN.CryptoHelper
         private bool ReadByte(out byte b)
         {
             b = 0;
-            var rented = false;
+            var success = false;
 
             if (Indxsrc == Insourc)
             {
@@ -373,16 +373,16 @@ namespace JALREREN.CryptoHelper
 
             if (Indxsrc < Insourc)
             {
-                rented = true;
+                success = true;
                 b = CacheSour[Indxsrc];
                 Indxsrc++;
             }
             else
             {
-                rented = false;
+                success = false;
             }
 
-            return rented;
+            return success;
         }
 
         private int Find_Dict_Match(int aPrefixCode, byte character)
