@@ -443,8 +443,7 @@ namespace JALREREN.CryptoHelper
                     break;
                 }
 
-                var k = character;
-                var index = Find_Dict_Match(StringCode, k);
+                var index = Find_Dict_Match(StringCode, character);
 
                 if (Dict[index].Code_value != Unused)
                 {
@@ -457,7 +456,7 @@ namespace JALREREN.CryptoHelper
                     {
                         Dict[index].Code_value = (ushort)Next_Code;
                         Dict[index].Prefix_Code = StringCode;
-                        Dict[index].Charact = k;
+                        Dict[index].Charact = character;
                         Next_Code++;
                     }
                     else
@@ -475,7 +474,7 @@ namespace JALREREN.CryptoHelper
                     }
 
                     // The byte that did not match starts the next string.
-                    StringCode = k;
+                    StringCode = character;
 
                     if (Overflow)
                     {
