@@ -168,9 +168,7 @@ namespace JALREREN.CryptoHelper
                     while (Count > 0)
                     {
                         Count--;
-                        // Writes only the low byte of the short, which on little-endian systems is
-                        // the stack byte.
-                        FDest.Write(BitConverter.GetBytes((short)Un_Stack[Count]), 0, 1);
+                        FDest.WriteByte(Un_Stack[Count]);
                     }
 
                     // Once the codes reach MaxCode no entries are added until the encoder sends
@@ -214,7 +212,7 @@ namespace JALREREN.CryptoHelper
             if ((err == 0) && (Old_Code != EndOfStream))
             {
                 Character = Old_Code;
-                FDest.Write(BitConverter.GetBytes(Old_Code), 0, 1);
+                FDest.WriteByte((byte)Old_Code);
             }
             return err;
         }
